@@ -17,10 +17,15 @@ namespace dorraNo.Utils {
 		protected delegate void TimerAPCProcDelegate(IntPtr lpArgToCompletionRoutine, Int32 dwTimerLowValue, Int32 dwTimerHighValue);
 
 		public WaitableTimer(EventResetMode mode) {
-			// Auto-reset unless ManualReset is asked for; the kernel handle is owned by
-			// SafeWaitHandle and closed with it.
-			this.SafeWaitHandle = new SafeWaitHandle(CreateWaitableTimer(IntPtr.Zero, mode == EventResetMode.ManualReset, null), true);
+			// Auto-reset unless ManualReset is asked for; the event's handle is this handle, so
+			// WaitHandle.WaitAny waits on it, and the timer signals it when the due time passes.
+			this.signal = new EventWaitHandle(false, mode);
+			this.SafeWaitHandle = this.signal.SafeWaitHandle;
+			this.timer = new Timer(state => this.signal.Set());
 		}
+
+		private readonly EventWaitHandle signal;
+		private readonly Timer timer;
 
 		/// <summary>
 		/// dueTime is in milliseconds and period -1 means one-shot; uint can't be negative, so only
@@ -30,13 +35,18 @@ namespace dorraNo.Utils {
 			if (dueTime < 0) { throw new ArgumentOutOfRangeException("dueTime", dueTime, "dueTime must be a non negative value."); }
 			if (period == -1) { period = 0; }
 			if (period < 0) { throw new ArgumentOutOfRangeException("period", period, "period must be a positive value."); }
-			// A negative due time is relative in 100 ns units: 30000 ms gives -300000000.
-			long dueTime100ns = -((long)dueTime * 10000);
-			SetWaitableTimer(this.SafeWaitHandle.DangerousGetHandle(), ref dueTime100ns, period, null, IntPtr.Zero, false);
+			// Period 0 signals once; a new Change replaces the pending due time and its signal.
+			this.signal.Reset();
+			this.timer.Change((long)dueTime, period == 0 ? Timeout.Infinite : period);
 		}
 		public void Change(TimeSpan dueTime, TimeSpan period) {
 			// Casts truncate fractions; a negative TimeSpan wraps when cast to uint.
 			this.Change((uint)dueTime.TotalMilliseconds, (int)period.TotalMilliseconds);
+		}
+
+		protected override void Dispose(bool explicitDisposing) {
+			this.timer.Dispose();
+			base.Dispose(explicitDisposing);
 		}
 	}
 }

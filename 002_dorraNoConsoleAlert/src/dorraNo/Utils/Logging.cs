@@ -25,6 +25,7 @@ namespace dorraNo.Utils
     Camera = 0x0c,
     Node = 0x0d,
     Alert = 0x0e,
+    Console = 0x0f,
     Joystick = 0x10,
     Authentication = 0x11,
     MobileDevices = 0x13,

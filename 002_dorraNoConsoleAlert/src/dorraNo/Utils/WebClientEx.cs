@@ -35,6 +35,8 @@ namespace dorraNo.Utils
     protected override WebRequest GetWebRequest(Uri address)
     {
       WebRequest request = base.GetWebRequest(address);
+      // A server that does not answer fails the request after 5 seconds.
+      request.Timeout = 5000;
       ((HttpWebRequest)request).UserAgent = userAgent;
       request.PreAuthenticate = preAuthenticate;
 

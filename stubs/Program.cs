@@ -1,0 +1,32 @@
+using System;
+using System.Linq;
+
+namespace stubs
+{
+	/// <summary>
+	/// Starts one of the stand-in peers (devices and servers) on 127.0.0.1 so a job can be tried
+	/// here: stubs.exe &lt;peer&gt; [arguments]. README lists them.
+	/// </summary>
+	static class Program
+	{
+		static int Main(string[] args)
+		{
+			string[] rest = args.Skip(1).ToArray();
+			switch (args.Length > 0 ? args[0] : "")
+			{
+				default:
+					Console.WriteLine("usage: stubs.exe <peer> [arguments]   (README.md lists the peers)");
+					return 2;
+			}
+		}
+
+		/// <summary>Keeps a started peer running until the process is stopped (Ctrl+C or kill).</summary>
+		internal static int RunForever(object peer, string banner)
+		{
+			Console.WriteLine(banner);
+			System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
+			GC.KeepAlive(peer);
+			return 0;
+		}
+	}
+}
