@@ -19,6 +19,8 @@ namespace dorraNo.Console
 			{
 				switch (args[0])
 				{
+					case "archive": return ArchiveCommand.Run(rest);
+					case "log": return LogCommand.Run(rest);
 					default:
 						return Usage();
 				}

@@ -394,7 +394,33 @@ namespace dorraNo.Console.ArchiveManager.Archivers
         private DirectoryInfo feedHistoryDirectory;
         private DirectoryInfo feedVideosDirectory;
 
-        [DllImport("kernel32.dll", EntryPoint = "GetPrivateProfileString", CharSet = CharSet.Unicode)]
-        static extern uint GetPrivateProfileString(string lpAppName, string lpKeyName, string lpDefault, StringBuilder lpReturnedString, uint nSize, string lpFileName);
+        /// <summary>
+        /// Managed body of the kernel32 call, which Mono lacks: copies the value of lpKeyName under
+        /// [lpAppName] in the INI file (or lpDefault) into lpReturnedString, cut to nSize - 1
+        /// characters, and returns the count of characters copied.
+        /// </summary>
+        static uint GetPrivateProfileString(string lpAppName, string lpKeyName, string lpDefault, StringBuilder lpReturnedString, uint nSize, string lpFileName)
+        {
+            string value = lpDefault;
+            string section = null;
+            foreach (string line in File.Exists(lpFileName) ? File.ReadAllLines(lpFileName) : new string[0])
+            {
+                string text = line.Trim();
+                int equals = text.IndexOf('=');
+                if (text.StartsWith("[") && text.EndsWith("]"))
+                {
+                    section = text.Substring(1, text.Length - 2).Trim();
+                }
+                else if (equals > 0 && string.Equals(section, lpAppName, StringComparison.OrdinalIgnoreCase) && string.Equals(text.Substring(0, equals).Trim(), lpKeyName, StringComparison.OrdinalIgnoreCase))
+                {
+                    value = text.Substring(equals + 1).Trim();
+                    break;
+                }
+            }
+            value = value.Substring(0, Math.Min(value.Length, (int)nSize - 1));
+            lpReturnedString.Length = 0;
+            lpReturnedString.Append(value);
+            return (uint)value.Length;
+        }
     }
 }
