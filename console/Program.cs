@@ -21,6 +21,7 @@ namespace dorraNo.Console
 				{
 					case "archive": return ArchiveCommand.Run(rest);
 					case "log": return LogCommand.Run(rest);
+					case "playback": return PlaybackCommand.Run(rest);
 					default:
 						return Usage();
 				}
