@@ -114,7 +114,7 @@ namespace dorraNo.Console
 					viewer.Close();
 					continue;
 				}
-				packet.Data = viewer.DuplicateAndClose(Process.GetCurrentProcess().Id).ProtocolInformation;
+				packet.Data = SessionServer.DetachSocket(viewer);
 				send(pipe, packet);
 			}
 		}

@@ -8,7 +8,7 @@ namespace dorraNo.Console.Playback.Server
 	/// <summary>
 	/// The commands the console sends to a playback session over its named pipe.
 	/// </summary>
-	internal enum SessionCommand : uint
+	public enum SessionCommand : uint
 	{
 		None = 0,
 		LoadPlayback = 1,
@@ -27,7 +27,7 @@ namespace dorraNo.Console.Playback.Server
 	/// <summary>
 	/// The playback action that an Action (or Image) command carries.
 	/// </summary>
-	internal enum PlaybackAction
+	public enum PlaybackAction
 	{
 		None = 0,
 		Native = 1,
@@ -45,7 +45,7 @@ namespace dorraNo.Console.Playback.Server
 	/// The stream types a viewer supports (the StartStream command's value).
 	/// </summary>
 	[Flags]
-	internal enum StreamTypes
+	public enum StreamTypes
 	{
 		Jpeg = 1,
 		iPeg = 2,
@@ -56,7 +56,7 @@ namespace dorraNo.Console.Playback.Server
 	/// The fixed part of a command packet; the parameters (UTF-16) and the data follow it.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential)]
-	internal struct CommandPacketHeader
+	public struct CommandPacketHeader
 	{
 		public SessionCommand Command;
 		public PlaybackAction Action;
@@ -65,7 +65,7 @@ namespace dorraNo.Console.Playback.Server
 		public int DataLength;
 	}
 
-	internal class CommandPacket
+	public class CommandPacket
 	{
 		public CommandPacketHeader Header;
 		public string Parameters = String.Empty;

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Text;
 
 namespace dorraNo.Console.Playback.Server
@@ -30,6 +33,21 @@ namespace dorraNo.Console.Playback.Server
 			socket.SendTimeout = 5000;
 			this.sockets[++this.lastSocketID] = socket;
 			return this.lastSocketID;
+		}
+
+		/// <summary>
+		/// The console's side of AttachSocket: closes the socket here and returns the data that
+		/// hands it over. Under Mono the duplicate is the same descriptor, which the closed socket's
+		/// old handle would close when finalized, so that handle is marked invalid.
+		/// </summary>
+		public static byte[] DetachSocket(Socket socket)
+		{
+			FieldInfo handleField = typeof(Socket).GetField("m_Handle", BindingFlags.NonPublic | BindingFlags.Instance);
+			SafeHandle handle = (handleField == null ? null : handleField.GetValue(socket) as SafeHandle);
+			byte[] protocolInformation = socket.DuplicateAndClose(Process.GetCurrentProcess().Id).ProtocolInformation;
+			if (Type.GetType("Mono.Runtime") != null && handle != null)
+				handle.SetHandleAsInvalid();
+			return protocolInformation;
 		}
 
 		/// <summary>
