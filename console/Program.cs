@@ -19,6 +19,7 @@ namespace dorraNo.Console
 			{
 				switch (args[0])
 				{
+					case "ptz": return PtzCommand.Run(rest);
 					default:
 						return Usage();
 				}
