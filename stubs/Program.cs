@@ -14,6 +14,9 @@ namespace stubs
 			string[] rest = args.Skip(1).ToArray();
 			switch (args.Length > 0 ? args[0] : "")
 			{
+				case "onvif-camera":
+					OnvifCameraPeer camera = new OnvifCameraPeer(rest.ElementAtOrDefault(0) ?? "Camera", rest.ElementAtOrDefault(1) ?? "X100", int.Parse(rest.ElementAtOrDefault(2) ?? "8080"));
+					return RunForever(camera, "ONVIF camera " + camera.Uuid + " answers Probes on 127.0.0.1:" + OnvifCameraPeer.DiscoveryPort + ", device service " + camera.DeviceServiceUrl);
 				default:
 					Console.WriteLine("usage: stubs.exe <peer> [arguments]   (README.md lists the peers)");
 					return 2;
