@@ -19,6 +19,8 @@ namespace dorraNo.Console
 			{
 				switch (args[0])
 				{
+					case "tplink-discover": return TPLinkDiscoverCommand.Run(rest);
+					case "onvif-discover": return OnvifDiscoverCommand.Run(rest);
 					default:
 						return Usage();
 				}

@@ -17,6 +17,9 @@ namespace stubs
 				case "onvif-camera":
 					OnvifCameraPeer camera = new OnvifCameraPeer(rest.ElementAtOrDefault(0) ?? "Camera", rest.ElementAtOrDefault(1) ?? "X100", int.Parse(rest.ElementAtOrDefault(2) ?? "8080"));
 					return RunForever(camera, "ONVIF camera " + camera.Uuid + " answers Probes on 127.0.0.1:" + OnvifCameraPeer.DiscoveryPort + ", device service " + camera.DeviceServiceUrl);
+				case "tplink-plug":
+					TPLinkPlugPeer plug = new TPLinkPlugPeer(rest.ElementAtOrDefault(0) ?? "Plug", rest.ElementAtOrDefault(1) ?? "HS100");
+					return RunForever(plug, "TP-Link plug " + plug.Name + " (" + plug.Model + ") answers on UDP 127.0.0.1:" + TPLinkPlugPeer.Port);
 				default:
 					Console.WriteLine("usage: stubs.exe <peer> [arguments]   (README.md lists the peers)");
 					return 2;

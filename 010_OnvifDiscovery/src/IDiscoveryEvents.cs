@@ -14,7 +14,7 @@ namespace OnvifDiscovery
     public interface IDiscoveryEvents
     {
         [DispId(1)]
-        void FoundDevice(OnvifDeviceManager.Device Device);
+        void FoundDevice(OnvifDiscovery.Device Device);
         [DispId(2)]
         void FoundCamera(OnvifCamera.Camera Camera);
         [DispId(3)]

@@ -24,6 +24,9 @@ namespace TPLinkDiscovery
 
         public event FoundDevicesDelegate FoundDevice;
 
+        /// <summary>Where Discover sends the query: the broadcast address, 127.0.0.1 for tries and tests.</summary>
+        public static string Address { get; set; } = "255.255.255.255";
+
         public Discovery()
         {
         }
@@ -34,7 +37,7 @@ namespace TPLinkDiscovery
             UdpClient udp = new UdpClient(); //Create a UdpClient
             udp.EnableBroadcast = true; //Enable broadcast. By default udp is disabled to send broadcast messages.
 
-            IPEndPoint iep = new IPEndPoint(IPAddress.Parse("255.255.255.255"), 9999); //Create a broadcast endpoint on port 9999
+            IPEndPoint iep = new IPEndPoint(IPAddress.Parse(Address), 9999); //Create a broadcast endpoint on port 9999
 
             //This message is the 'discovery message'
             List<byte> msg = new List<byte> { 0xd0, 0xf2, 0x81, 0xf8, 0x8b, 0xff, 0x9a, 0xf7, 0xd5, 0xef, 0xcf, 0xb4, 0x96, 
@@ -51,14 +54,14 @@ namespace TPLinkDiscovery
             int localport = ((IPEndPoint)(udp.Client.LocalEndPoint)).Port; //Get the port at which the packets will be received
 
             ts = new CancellationTokenSource();
+            ct = ts.Token;
+            // Cancelling closes the socket, which ends a Receive waiting for a reply.
+            ct.Register(() => udp.Close());
 
             IPEndPoint from = new IPEndPoint(IPAddress.Any, localport); //Create a new endpoint at localport
 
             Task.Factory.StartNew(new Action(() =>
             {
-                // The token is read inside the task, so the token passed to StartNew below is
-                // still the default one and cannot stop the task.
-                ct = ts.Token;
                 while (true)
                 {
                     if (ct.IsCancellationRequested)
@@ -68,9 +71,16 @@ namespace TPLinkDiscovery
                         break;
                     }
                     
-                    // Blocks until a reply arrives, so a cancel request is only seen after the
-                    // next packet.
-                    byte[] recvbuf = udp.Receive(ref from); //Receive the answer from a device
+                    // Blocks until a reply arrives or StopDiscovery closes the socket.
+                    byte[] recvbuf;
+                    try
+                    {
+                        recvbuf = udp.Receive(ref from); //Receive the answer from a device
+                    }
+                    catch (Exception) when (ct.IsCancellationRequested)
+                    {
+                        continue;
+                    }
 
                     Console.WriteLine("\nReceived from: " + from.Address + " - " + from.Port);
 
