@@ -5,11 +5,8 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Security;
 using System.Text;
-using System.Threading;
 using System.Xml;
 using System.Xml.Linq;
 
@@ -41,7 +38,7 @@ namespace stubs
 		public string Uuid { get; } = "urn:uuid:" + Guid.NewGuid();
 		public string DeviceServiceUrl { get { return "http://127.0.0.1:" + HttpPort + "/onvif/device_service"; } }
 
-		readonly UdpClient udp;
+		readonly UdpResponder udp;
 
 		public OnvifCameraPeer(string name, string hardware, int httpPort, string location = "unknown")
 		{
@@ -49,8 +46,7 @@ namespace stubs
 			Hardware = hardware;
 			Location = location;
 			HttpPort = httpPort;
-			udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, DiscoveryPort));
-			new Thread(AnswerProbes) { IsBackground = true }.Start();
+			udp = new UdpResponder(DiscoveryPort, (message, from) => ProbeMatches(message));
 			StartServices();
 		}
 
@@ -59,28 +55,8 @@ namespace stubs
 
 		public void Dispose()
 		{
-			udp.Close();
+			udp.Dispose();
 			StopServices();
-		}
-
-		void AnswerProbes()
-		{
-			while (true)
-			{
-				IPEndPoint from = null;
-				byte[] message;
-				try
-				{
-					message = udp.Receive(ref from);
-				}
-				catch (Exception ex) when (ex is SocketException || ex is ObjectDisposedException)
-				{
-					return;
-				}
-				byte[] reply = ProbeMatches(message);
-				if (reply != null)
-					udp.Send(reply, reply.Length, from);
-			}
 		}
 
 		/// <summary>The ProbeMatches answering a Probe for any type or for NetworkVideoTransmitter; else null.</summary>

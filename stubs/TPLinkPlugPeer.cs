@@ -4,9 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 
 namespace stubs
 {
@@ -19,46 +17,33 @@ namespace stubs
 		/// <summary>Where the last query came from.</summary>
 		public IPEndPoint Asker { get; private set; }
 
-		readonly UdpClient udp;
+		readonly UdpResponder udp;
 
 		public TPLinkPlugPeer(string name, string model)
 		{
 			Name = name;
 			Model = model;
-			udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, Port));
-			new Thread(AnswerQueries) { IsBackground = true }.Start();
+			udp = new UdpResponder(Port, Answer);
 		}
 
 		public void Dispose()
 		{
-			udp.Close();
+			udp.Dispose();
 		}
 
-		void AnswerQueries()
+		/// <summary>The encoded sysinfo for a sysinfo query; null for anything else.</summary>
+		byte[] Answer(byte[] query, IPEndPoint from)
 		{
-			while (true)
-			{
-				IPEndPoint from = null;
-				byte[] query;
-				try
-				{
-					query = udp.Receive(ref from);
-				}
-				catch (Exception ex) when (ex is SocketException || ex is ObjectDisposedException)
-				{
-					return;
-				}
-				if (!Encoding.UTF8.GetString(Autokey(query, false)).Contains("\"get_sysinfo\""))
-					continue;
-				Asker = from;
-				string sysinfo = "{\"system\":{\"get_sysinfo\":{\"err_code\":0,\"sw_ver\":\"1.0.0\",\"hw_ver\":\"1.0\"," +
-					"\"type\":\"IOT.SMARTPLUGSWITCH\",\"model\":" + Quote(Model) + ",\"alias\":" + Quote(Name) +
-					",\"dev_name\":" + Quote(Model) + ",\"icon_hash\":\"\",\"relay_state\":0}}}";
-				byte[] body = Autokey(Encoding.UTF8.GetBytes(sysinfo), true);
-				List<byte> reply = new List<byte>(BitConverter.GetBytes(IPAddress.HostToNetworkOrder(body.Length)));
-				reply.AddRange(body);
-				udp.Send(reply.ToArray(), reply.Count, from);
-			}
+			if (!Encoding.UTF8.GetString(Autokey(query, false)).Contains("\"get_sysinfo\""))
+				return null;
+			Asker = from;
+			string sysinfo = "{\"system\":{\"get_sysinfo\":{\"err_code\":0,\"sw_ver\":\"1.0.0\",\"hw_ver\":\"1.0\"," +
+				"\"type\":\"IOT.SMARTPLUGSWITCH\",\"model\":" + Quote(Model) + ",\"alias\":" + Quote(Name) +
+				",\"dev_name\":" + Quote(Model) + ",\"icon_hash\":\"\",\"relay_state\":0}}}";
+			byte[] body = Autokey(Encoding.UTF8.GetBytes(sysinfo), true);
+			List<byte> reply = new List<byte>(BitConverter.GetBytes(IPAddress.HostToNetworkOrder(body.Length)));
+			reply.AddRange(body);
+			return reply.ToArray();
 		}
 
 		/// <summary>
