@@ -23,6 +23,7 @@ namespace dorraNo.Console
 					case "log": return LogCommand.Run(rest);
 					case "tplink-discover": return TPLinkDiscoverCommand.Run(rest);
 					case "onvif-discover": return OnvifDiscoverCommand.Run(rest);
+					case "onvif": return OnvifCommand.Run(rest);
 					default:
 						return Usage();
 				}

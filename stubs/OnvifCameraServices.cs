@@ -1,8 +1,9 @@
 // Stands in for an ONVIF camera's SOAP 1.2 web services on http://127.0.0.1:<port>/onvif/...: the
 // device service (GetCapabilities), the media service (video sources, their configurations,
-// encoder configurations, profiles it creates, stream and snapshot URIs) and the PTZ service
-// (OnvifCameraPtz.cs). It answers from the state it keeps and checks the WS-Security
-// UsernameToken digest of every call but GetCapabilities against its user and password.
+// encoder configurations, profiles it creates, stream and snapshot URIs) and the PTZ service (its
+// nodes, or whatever PtzService answers). It answers from the state it keeps and checks the
+// WS-Security UsernameToken digest of every call but GetCapabilities against its user and
+// password. OnvifCameraPeer starts it on its HTTP port.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +16,22 @@ using System.Xml.Linq;
 
 namespace stubs
 {
-	partial class OnvifCameraServices : IDisposable
+	public partial class OnvifCameraPeer
+	{
+		public OnvifCameraServices Services { get; private set; }
+
+		partial void StartServices()
+		{
+			Services = new OnvifCameraServices(HttpPort);
+		}
+
+		partial void StopServices()
+		{
+			Services.Dispose();
+		}
+	}
+
+	public class OnvifCameraServices : IDisposable
 	{
 		internal static readonly XNamespace Soap = "http://www.w3.org/2003/05/soap-envelope",
 			Tt = "http://www.onvif.org/ver10/schema", Tds = "http://www.onvif.org/ver10/device/wsdl",
@@ -31,7 +47,11 @@ namespace stubs
 		/// content of its response element.</summary>
 		readonly Dictionary<string, Func<XElement, object>> operations = new Dictionary<string, Func<XElement, object>>();
 		readonly List<XElement> sources = new List<XElement>(), sourceConfigurations = new List<XElement>(),
-			encoders = new List<XElement>(), profiles = new List<XElement>();
+			encoders = new List<XElement>(), profiles = new List<XElement>(),
+			ptzNodes = new List<XElement>(), ptzConfigurations = new List<XElement>();
+		/// <summary>Answers a request (its body element) of the PTZ service first when set; null passes
+		/// it on to the calls here.</summary>
+		internal Func<XElement, XElement> PtzService;
 		readonly HttpListener listener = new HttpListener();
 
 		/// <summary>Serves on the port (0: a free one) with one 1920x1080 video source, three encoder
@@ -69,7 +89,9 @@ namespace stubs
 			operations["GetStreamUri"] = StreamUri;
 			operations["GetSnapshotUri"] = r => new XElement(Trt + "MediaUri", new XElement(Tt + "Uri",
 				"http://127.0.0.1:" + Port + "/onvif/snapshot/" + Token(Find(profiles, r, "ProfileToken")) + ".jpg"));
-			PtzService();
+			ptzNodes.Add(new XElement(Tt + "PTZNode", new XAttribute("token", "PTZNode_1"), new XElement(Tt + "Name", "PTZ")));
+			ptzConfigurations.Add(Configuration("PTZConfig_1", "PTZ", new XElement(Tt + "NodeToken", "PTZNode_1")));
+			operations["GetNodes"] = r => ptzNodes.Select(n => Named(Tptz + "PTZNode", n));
 
 			XElement first = new XElement("Profile", new XAttribute("token", "Profile_1"), new XAttribute("Name", "mainStream"));
 			profiles.Add(first);
@@ -116,17 +138,24 @@ namespace stubs
 			{
 				XElement envelope = XElement.Load(context.Request.InputStream);
 				XElement request = envelope.Element(Soap + "Body").Elements().First();
-				Func<XElement, object> operation;
-				if (!operations.TryGetValue(request.Name.LocalName, out operation))
-					throw new SoapFault("ActionNotSupported", "No " + request.Name.LocalName + " here");
 				if (request.Name.LocalName != "GetCapabilities" && !LoggedIn(envelope.Descendants(Wsse + "UsernameToken").FirstOrDefault()))
 					throw new SoapFault("NotAuthorized", "Sender not Authorized");
+				Func<XElement, object> operation;
 				lock (operations)
-					body = new XElement(request.Name.Namespace + (request.Name.LocalName + "Response"), operation(request));
+				{
+					body = request.Name.Namespace == Tptz && PtzService != null ? PtzService(request) : null;
+					if (body == null)
+					{
+						if (!operations.TryGetValue(request.Name.LocalName, out operation))
+							throw new SoapFault("ActionNotSupported", "No " + request.Name.LocalName + " here");
+						body = new XElement(request.Name.Namespace + (request.Name.LocalName + "Response"), operation(request));
+					}
+				}
 				context.Response.StatusCode = 200;
 			}
-			catch (SoapFault fault)
+			catch (Exception error)
 			{
+				SoapFault fault = error as SoapFault ?? new SoapFault("InvalidArgVal", error.Message);
 				body = new XElement(Soap + "Fault", new XAttribute(XNamespace.Xmlns + "s", Soap), new XAttribute(XNamespace.Xmlns + "ter", Ter),
 					new XElement(Soap + "Code", new XElement(Soap + "Value", "s:Sender"),
 						new XElement(Soap + "Subcode", new XElement(Soap + "Value", "ter:" + fault.Subcode))),
