@@ -69,9 +69,9 @@ namespace dorraNo.ONVIF
 
             // user should be last
             if (x.Name.Contains("user") && !y.Name.Contains("user"))
-                return -1;
-            if (!x.Name.Contains("user") && y.Name.Contains("user"))
                 return 1;
+            if (!x.Name.Contains("user") && y.Name.Contains("user"))
+                return -1;
 
            // Prefer target encoding
             if (x.Encoding != y.Encoding)
@@ -92,10 +92,8 @@ namespace dorraNo.ONVIF
                 int dx = x.Resolution.Width - this.size.Width;
                 int dy = y.Resolution.Width - this.size.Width;
 
-                // Size is only used when x is at least as close as y from above (dx >= dy);
-                // otherwise the comparison falls through to quality and name, so the result is not
-                // symmetric.
-                if (dx >= dy)
+                // Size is used when the widths differ; the closer one wins, from above or below.
+                if (dx != dy)
                 {
                     if (Math.Abs(dx) < Math.Abs(dy))
                         return -1;
@@ -119,9 +117,9 @@ namespace dorraNo.ONVIF
                 float dx = x.Quality - this.quality;
                 float dy = y.Quality - this.quality;
 
-                // Mirrors the size step: only runs when dx is not below dy. On equal distance the
+                // Mirrors the size step: only runs when the qualities differ. On equal distance the
                 // higher quality wins, so 7 beats 3 when 5 is wanted.
-                if (!(dx < dy))
+                if (dx != dy)
                 {
                     if (Math.Abs(dx) < Math.Abs(dy))
                         return -1;
