@@ -19,6 +19,11 @@ namespace dorraNo.Console
 			{
 				switch (args[0])
 				{
+					case "archive": return ArchiveCommand.Run(rest);
+					case "log": return LogCommand.Run(rest);
+					case "tplink-discover": return TPLinkDiscoverCommand.Run(rest);
+					case "onvif-discover": return OnvifDiscoverCommand.Run(rest);
+					case "onvif": return OnvifCommand.Run(rest);
 					case "ptz": return PtzCommand.Run(rest);
 					default:
 						return Usage();
