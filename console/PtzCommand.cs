@@ -24,7 +24,7 @@ namespace dorraNo.Console
 			Array options = new[] { args[0], Program.Option(args, "--user", ""), Program.Option(args, "--password", ""), Program.Option(args, "--profile", null) };
 			if (!device.Connect(ref options))
 			{
-				Program.Out("Connect: False (no answer from " + args[0] + ")");
+				Program.Out("Connect: False (the reason is in the console's log)");
 				return 1;
 			}
 			Type capabilities = typeof(PTZDevice).Assembly.GetType("ZENNOREN.Capabilities");
@@ -39,25 +39,26 @@ namespace dorraNo.Console
 				List<float> numbers = args.Skip(i + 1).TakeWhile(a => !a.StartsWith("--"))
 					.Where(a => float.TryParse(a, NumberStyles.Float, CultureInfo.InvariantCulture, out number)).Select(a => number).ToList();
 				string word = i + 1 < args.Length ? args[i + 1] : "";
+				string step = string.Join(" ", args.Skip(i).TakeWhile((a, k) => k == 0 || !a.StartsWith("--")));
 				switch (args[i])
 				{
 					case "--status":
-						Print(args[i], null, device);
+						Print(step, null, device);
 						break;
 					case "--move":
-						Print(args[i], ptz.Move(Value("ZENNOREN.Directions", "Direction" + word), numbers.Count > 0 ? numbers[0] : 5f), device);
+						Print(step, ptz.Move(Value("ZENNOREN.Directions", "Direction" + word), numbers.Count > 0 ? numbers[0] : 5f), device);
 						break;
 					case "--moveto":
 						if (numbers.Count > 2)
 							device.MoveTo(numbers[0], numbers[1], numbers[2]);
-						Print(args[i], numbers.Count > 2 ? null : (object)device.MoveTo(numbers[0], numbers[1]), device);
+						Print(step, numbers.Count > 2 ? null : (object)device.MoveTo(numbers[0], numbers[1]), device);
 						break;
 					case "--zoom":
-						Print(args[i], ptz.Zoom(Value("ZENNOREN.Zooms", "Zoom" + word), numbers.Count > 0 ? numbers[0] : 0.25f), device);
+						Print(step, ptz.Zoom(Value("ZENNOREN.Zooms", "Zoom" + word), numbers.Count > 0 ? numbers[0] : 0.25f), device);
 						break;
 					case "--zoomto":
 						device.ZoomTo(numbers[0]);
-						Print(args[i], null, device);
+						Print(step, null, device);
 						break;
 					case "--continuous":
 						device.ContinuousMove(numbers[0], numbers[1]);
@@ -65,16 +66,16 @@ namespace dorraNo.Console
 							device.ContinuousZoom(numbers[2]);
 						Thread.Sleep(TimeSpan.FromSeconds(seconds));
 						device.StopContinuous();
-						Print(args[i], null, device);
+						Print(step, null, device);
 						break;
 					case "--home":
-						Print(args[i], device.Home(), device);
+						Print(step, device.Home(), device);
 						break;
 					case "--preset-save":
-						Print(args[i] + " " + word, device.PresetSave(int.Parse(word)), device);
+						Print(step, device.PresetSave(int.Parse(word)), device);
 						break;
 					case "--preset-goto":
-						Print(args[i] + " " + word, device.PresetGoto(int.Parse(word)), device);
+						Print(step, device.PresetGoto(int.Parse(word)), device);
 						break;
 				}
 			}
@@ -83,7 +84,7 @@ namespace dorraNo.Console
 		}
 
 		/// <summary>The value of one of the type library's enums by name, e.g. DirectionUp.</summary>
-		static object Value(string type, string name)
+		static dynamic Value(string type, string name)
 		{
 			return Enum.Parse(typeof(PTZDevice).Assembly.GetType(type), name, true);
 		}

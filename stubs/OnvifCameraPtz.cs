@@ -1,21 +1,20 @@
 // Stands in for the PTZ service (http://www.onvif.org/ver20/ptz/wsdl) of an ONVIF camera: one
-// pan/tilt/zoom node in the generic spaces, keeping a position, zoom and presets and moving them
-// as asked. The camera's SOAP host hands it the body of each PTZ request.
+// pan/tilt/zoom node in the generic spaces (pan and tilt -1 to 1, zoom 0 to 1), keeping a position,
+// zoom and presets and moving them as asked. OnvifCameraServices hands it each PTZ request body.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
+using static stubs.OnvifCameraServices;
 
 namespace stubs
 {
 	class OnvifCameraPtz
 	{
-		internal static readonly XNamespace Ptz = "http://www.onvif.org/ver20/ptz/wsdl";
-		internal static readonly XNamespace Tt = "http://www.onvif.org/ver10/schema";
 		const string Spaces = "http://www.onvif.org/ver10/tptz/";
 
-		internal const string NodeToken = "PTZNode_1";
+		const string NodeToken = "PTZNode_1";
 		/// <summary>Whether the node has a zoom lens (zoom spaces, zoom in the position).</summary>
 		internal bool HasZoom = true;
 		internal int MaximumNumberOfPresets = 8;
@@ -32,88 +31,77 @@ namespace stubs
 			internal float Pan, Tilt, Zoom;
 		}
 
-		/// <summary>The response to a PTZ request body, or null when the request is not a PTZ one.</summary>
+		/// <summary>The response to a PTZ request body; null for a call it does not know.</summary>
 		internal XElement Answer(XElement request)
 		{
-			if (request.Name.Namespace != Ptz)
-				return null;
-			lock (this)
+			Settle();
+			XElement response = new XElement(Tptz + (request.Name.LocalName + "Response"));
+			switch (request.Name.LocalName)
 			{
-				Settle();
-				string profile = (string)request.Element(Ptz + "ProfileToken");
-				XElement response = new XElement(Ptz + (request.Name.LocalName + "Response"));
-				switch (request.Name.LocalName)
-				{
-					case "GetNodes":
-						response.Add(Node(Ptz + "PTZNode"));
-						break;
-					case "GetNode":
-						if ((string)request.Element(Ptz + "NodeToken") != NodeToken)
-							throw new ArgumentException("No such PTZ node");
-						response.Add(Node(Ptz + "PTZNode"));
-						break;
-					case "GetStatus":
-						response.Add(new XElement(Ptz + "PTZStatus",
-							Vector(Tt + "Position", pan, tilt, zoom, "Position"),
-							new XElement(Tt + "MoveStatus",
-								new XElement(Tt + "PanTilt", panSpeed != 0 || tiltSpeed != 0 ? "MOVING" : "IDLE"),
-								new XElement(Tt + "Zoom", zoomSpeed != 0 ? "MOVING" : "IDLE")),
-							new XElement(Tt + "UtcTime", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ"))));
-						break;
-					case "AbsoluteMove":
-						Move(request.Element(Ptz + "Position"), false);
-						break;
-					case "RelativeMove":
-						Move(request.Element(Ptz + "Translation"), true);
-						break;
-					case "ContinuousMove":
-						XElement velocity = request.Element(Ptz + "Velocity");
-						panSpeed = Coordinate(velocity, "PanTilt", "x", 0);
-						tiltSpeed = Coordinate(velocity, "PanTilt", "y", 0);
-						zoomSpeed = HasZoom ? Coordinate(velocity, "Zoom", "x", 0) : 0;
-						moveStart = DateTime.UtcNow;
-						break;
-					case "Stop":
-						if ((string)request.Element(Ptz + "PanTilt") != "false")
-							panSpeed = tiltSpeed = 0;
-						if ((string)request.Element(Ptz + "Zoom") != "false")
-							zoomSpeed = 0;
-						break;
-					case "GotoHomePosition":
-						pan = tilt = zoom = 0;
-						break;
-					case "GetPresets":
-						foreach (KeyValuePair<string, Preset> p in presets)
-							response.Add(new XElement(Ptz + "Preset", new XAttribute("token", p.Key),
-								new XElement(Tt + "Name", p.Value.Name),
-								Vector(Tt + "PTZPosition", p.Value.Pan, p.Value.Tilt, p.Value.Zoom, "Position")));
-						break;
-					case "GotoPreset":
-						Preset preset;
-						if (!presets.TryGetValue((string)request.Element(Ptz + "PresetToken") ?? "", out preset))
-							throw new ArgumentException("No such preset");
-						pan = preset.Pan;
-						tilt = preset.Tilt;
-						zoom = preset.Zoom;
-						break;
-					case "SetPreset":
-						string token = (string)request.Element(Ptz + "PresetToken");
-						if (string.IsNullOrEmpty(token))
-						{
-							if (presets.Count >= MaximumNumberOfPresets)
-								throw new ArgumentException("Too many presets");
-							token = (nextPreset++).ToString();
-						}
-						else if (!presets.ContainsKey(token))
-							throw new ArgumentException("No such preset");
-						presets[token] = new Preset { Name = (string)request.Element(Ptz + "PresetName") ?? token, Pan = pan, Tilt = tilt, Zoom = zoom };
-						response.Add(new XElement(Ptz + "PresetToken", token));
-						break;
-					default:
-						throw new ArgumentException("Unsupported PTZ operation " + request.Name.LocalName);
-				}
-				return response;
+				case "GetNodes":
+					response.Add(Node(Tptz + "PTZNode"));
+					break;
+				case "GetStatus":
+					response.Add(new XElement(Tptz + "PTZStatus",
+						Vector(Tt + "Position", pan, tilt, zoom, "Position"),
+						new XElement(Tt + "MoveStatus",
+							new XElement(Tt + "PanTilt", panSpeed != 0 || tiltSpeed != 0 ? "MOVING" : "IDLE"),
+							new XElement(Tt + "Zoom", zoomSpeed != 0 ? "MOVING" : "IDLE")),
+						new XElement(Tt + "UtcTime", DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ssZ"))));
+					break;
+				case "AbsoluteMove":
+					Move(request.Element(Tptz + "Position"), false);
+					break;
+				case "RelativeMove":
+					Move(request.Element(Tptz + "Translation"), true);
+					break;
+				case "ContinuousMove":
+					XElement velocity = request.Element(Tptz + "Velocity");
+					panSpeed = Coordinate(velocity, "PanTilt", "x", panSpeed);
+					tiltSpeed = Coordinate(velocity, "PanTilt", "y", tiltSpeed);
+					zoomSpeed = HasZoom ? Coordinate(velocity, "Zoom", "x", zoomSpeed) : 0;
+					moveStart = DateTime.UtcNow;
+					break;
+				case "Stop":
+					if ((string)request.Element(Tptz + "PanTilt") != "false")
+						panSpeed = tiltSpeed = 0;
+					if ((string)request.Element(Tptz + "Zoom") != "false")
+						zoomSpeed = 0;
+					break;
+				case "GotoHomePosition":
+					pan = tilt = zoom = 0;
+					break;
+				case "GetPresets":
+					foreach (KeyValuePair<string, Preset> p in presets)
+						response.Add(new XElement(Tptz + "Preset", new XAttribute("token", p.Key),
+							new XElement(Tt + "Name", p.Value.Name),
+							Vector(Tt + "PTZPosition", p.Value.Pan, p.Value.Tilt, p.Value.Zoom, "Position")));
+					break;
+				case "GotoPreset":
+					Preset preset;
+					if (!presets.TryGetValue((string)request.Element(Tptz + "PresetToken") ?? "", out preset))
+						throw new ArgumentException("No such preset");
+					pan = preset.Pan;
+					tilt = preset.Tilt;
+					zoom = preset.Zoom;
+					break;
+				case "SetPreset":
+					string token = (string)request.Element(Tptz + "PresetToken");
+					if (string.IsNullOrEmpty(token))
+					{
+						if (presets.Count >= MaximumNumberOfPresets)
+							throw new ArgumentException("Too many presets");
+						token = (nextPreset++).ToString();
+					}
+					else if (!presets.ContainsKey(token))
+						throw new ArgumentException("No such preset");
+					presets[token] = new Preset { Name = (string)request.Element(Tptz + "PresetName") ?? token, Pan = pan, Tilt = tilt, Zoom = zoom };
+					response.Add(new XElement(Tptz + "PresetToken", token));
+					break;
+				default:
+					return null;
 			}
+			return response;
 		}
 
 		/// <summary>Carries a continuous move forward to now (speed 1 crosses one unit a second).</summary>

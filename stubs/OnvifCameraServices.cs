@@ -52,6 +52,8 @@ namespace stubs
 		/// <summary>Answers a request (its body element) of the PTZ service first when set; null passes
 		/// it on to the calls here.</summary>
 		internal Func<XElement, XElement> PtzService;
+		/// <summary>The PTZ service: position, zoom and presets (OnvifCameraPtz.cs).</summary>
+		internal readonly OnvifCameraPtz Ptz = new OnvifCameraPtz();
 		readonly HttpListener listener = new HttpListener();
 
 		/// <summary>Serves on the port (0: a free one) with one 1920x1080 video source, three encoder
@@ -92,6 +94,7 @@ namespace stubs
 			ptzNodes.Add(new XElement(Tt + "PTZNode", new XAttribute("token", "PTZNode_1"), new XElement(Tt + "Name", "PTZ")));
 			ptzConfigurations.Add(Configuration("PTZConfig_1", "PTZ", new XElement(Tt + "NodeToken", "PTZNode_1")));
 			operations["GetNodes"] = r => ptzNodes.Select(n => Named(Tptz + "PTZNode", n));
+			PtzService = Ptz.Answer;
 
 			XElement first = new XElement("Profile", new XAttribute("token", "Profile_1"), new XAttribute("Name", "mainStream"));
 			profiles.Add(first);

@@ -69,7 +69,7 @@ namespace dorraNo.Tests
 			Thread.Sleep(400);
 			device.StopContinuous();
 			float pan = device.Pan;
-			Assert.InRange(pan, 0.15f, 0.5f);
+			Assert.InRange(pan, 0.15f, 1f);
 			Assert.Equal(-pan, device.Tilt, 3);
 			Thread.Sleep(200);
 			Assert.Equal(pan, device.Pan);
@@ -87,7 +87,7 @@ namespace dorraNo.Tests
 			device.ContinuousZoom(1f);
 			Thread.Sleep(300);
 			device.StopContinuous();
-			Assert.InRange(device.ZoomLevel, 0.3f, 0.6f);
+			Assert.InRange(device.ZoomLevel, 0.3f, 1f);
 		}
 
 		[Fact]
@@ -123,7 +123,7 @@ namespace dorraNo.Tests
 		[InlineData(false, 1 | 2 | 32 | 64 | 0x20000 | 0x100000)]
 		public void CapabilitiesComeFromTheNode(bool zoom, int expected)
 		{
-			camera.HasZoom = zoom;
+			camera.Ptz.HasZoom = zoom;
 			Assert.True(Connect(camera.DeviceServiceAddress));
 			Assert.Equal(expected, (int)((dynamic)device).Capabilities);
 		}

@@ -107,6 +107,12 @@ namespace dorraNo.ONVIF
             return Call<ONVIFMedia.MediaClient, ONVIFMedia.Media, TResult>(mediaUrl, call);
         }
 
+        /// <summary>One call of the PTZ service with this device's login (the 004 PTZ driver steers through it).</summary>
+        internal TResult Ptz<TResult>(Func<ONVIFPTZ.PTZClient, TResult> call)
+        {
+            return Call<ONVIFPTZ.PTZClient, ONVIFPTZ.PTZ, TResult>(ptzUrl, call);
+        }
+
         #region Identity
 
         public string[] ListenUrls

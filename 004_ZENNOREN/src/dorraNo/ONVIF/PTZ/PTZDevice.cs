@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Runtime.InteropServices;
-using dorraNo.ONVIF.PTZ.ONVIFPTZ;
+using dorraNo.ONVIF.ONVIFPTZ;
 using dorraNo.Utils;
 using ZENNOREN;
 
@@ -9,7 +9,7 @@ namespace dorraNo.ONVIF.PTZ
 {
 	/// <summary>
 	/// The console's PTZ driver for ONVIF cameras: steers the PTZ node of one media profile through
-	/// the camera's PTZ service. Positions and amounts are in the camera's generic (normalised)
+	/// the camera's PTZ service, logged in as a DeviceInfo. Positions and amounts are in the camera's generic (normalised)
 	/// spaces: pan and tilt -1 to 1, zoom 0 to 1.
 	/// </summary>
 	[Guid("9D577A00-B754-4063-909F-940FF0528A03")]
@@ -17,7 +17,7 @@ namespace dorraNo.ONVIF.PTZ
 	[ClassInterface(ClassInterfaceType.None)]
 	public class PTZDevice : _PTZDevice, _PTZDevice2, _PTZContinuousControl
 	{
-		PTZClient ptz;
+		DeviceInfo camera;
 		string profileToken;
 		PTZNode node;
 		Capabilities capabilities;
@@ -31,10 +31,19 @@ namespace dorraNo.ONVIF.PTZ
 		{
 			Close();
 			string[] options = Options.Cast<object>().Select(o => o as string).ToArray();
+			string token = options.Length > 3 ? options[3] : null;
 			try
 			{
-				OpenServices(options[0], options[1], options[2], options.Length > 3 ? options[3] : null);
+				DeviceInfo device = new DeviceInfo(options[0]);
+				if (!device.SetAuthentication(options[1], options[2]))
+					throw new Exception(device.StatusText);
+				StreamProfile profile = device.Profiles.Cast<StreamProfile>().FirstOrDefault(p => p.PtzNodeToken != null && (token == null || p.Token == token));
+				if (profile == null)
+					throw new Exception("No profile " + token + " with a PTZ configuration");
+				node = device.Ptz(c => c.GetNodes()).First(n => n.token == profile.PtzNodeToken);
+				profileToken = profile.Token;
 				capabilities = CapabilitiesOf(node);
+				camera = device;
 				return true;
 			}
 			catch (Exception ex)
@@ -47,7 +56,7 @@ namespace dorraNo.ONVIF.PTZ
 
 		public bool Connected
 		{
-			get { return ptz != null; }
+			get { return camera != null; }
 		}
 
 		public Capabilities Capabilities
@@ -101,7 +110,7 @@ namespace dorraNo.ONVIF.PTZ
 		float Position(Func<PTZVector, float?> part)
 		{
 			float? value = null;
-			Call("GetStatus", () => value = part(ptz.GetStatus(profileToken).Position ?? new PTZVector()));
+			Call("GetStatus", c => value = part(c.GetStatus(profileToken).Position ?? new PTZVector()));
 			return value ?? 0;
 		}
 
@@ -111,12 +120,12 @@ namespace dorraNo.ONVIF.PTZ
 
 		public bool MoveTo(float Pan, float Tilt)
 		{
-			return Call("AbsoluteMove", () => ptz.AbsoluteMove(profileToken, Vector(Pan, Tilt, null)));
+			return Call("AbsoluteMove", c => c.AbsoluteMove(profileToken, Vector(Pan, Tilt, null)));
 		}
 
 		public void MoveTo(float Pan, float Tilt, float Zoom)
 		{
-			Call("AbsoluteMove", () => ptz.AbsoluteMove(profileToken, Vector(Pan, Tilt, Zoom)));
+			Call("AbsoluteMove", c => c.AbsoluteMove(profileToken, Vector(Pan, Tilt, Zoom)));
 		}
 
 		public void SetPanTilt(float Pan, float Tilt)
@@ -126,7 +135,7 @@ namespace dorraNo.ONVIF.PTZ
 
 		public void ZoomTo(float Zoom)
 		{
-			Call("AbsoluteMove", () => ptz.AbsoluteMove(profileToken, Vector(null, null, Zoom)));
+			Call("AbsoluteMove", c => c.AbsoluteMove(profileToken, Vector(null, null, Zoom)));
 		}
 
 		#endregion
@@ -148,7 +157,7 @@ namespace dorraNo.ONVIF.PTZ
 
 		public bool MoveBoth(float PanAngle, float TiltAngle)
 		{
-			return Call("RelativeMove", () => ptz.RelativeMove(profileToken, Vector(PanAngle, TiltAngle, null)));
+			return Call("RelativeMove", c => c.RelativeMove(profileToken, Vector(PanAngle, TiltAngle, null)));
 		}
 
 		void _PTZDevice2.MoveBoth(float PanAngle, float TiltAngle)
@@ -168,7 +177,7 @@ namespace dorraNo.ONVIF.PTZ
 
 		public bool Zoom(Zooms Direction, float Amount)
 		{
-			return Call("RelativeMove", () => ptz.RelativeMove(profileToken, Vector(null, null, Direction == Zooms.ZoomIn ? Amount : -Amount)));
+			return Call("RelativeMove", c => c.RelativeMove(profileToken, Vector(null, null, Direction == Zooms.ZoomIn ? Amount : -Amount)));
 		}
 
 		#endregion
@@ -177,17 +186,17 @@ namespace dorraNo.ONVIF.PTZ
 
 		public void ContinuousMove(float Pan, float Tilt)
 		{
-			Call("ContinuousMove", () => ptz.ContinuousMove(profileToken, Vector(Pan, Tilt, null)));
+			Call("ContinuousMove", c => c.ContinuousMove(profileToken, Vector(Pan, Tilt, null)));
 		}
 
 		public void ContinuousZoom(float Amount)
 		{
-			Call("ContinuousMove", () => ptz.ContinuousMove(profileToken, Vector(null, null, Amount)));
+			Call("ContinuousMove", c => c.ContinuousMove(profileToken, Vector(null, null, Amount)));
 		}
 
 		public void StopContinuous()
 		{
-			Call("Stop", () => ptz.Stop(profileToken, true, true));
+			Call("Stop", c => c.Stop(profileToken, true, true));
 		}
 
 		#endregion
@@ -196,7 +205,7 @@ namespace dorraNo.ONVIF.PTZ
 
 		public bool Home()
 		{
-			return Call("GotoHomePosition", () => ptz.GotoHomePosition(profileToken));
+			return Call("GotoHomePosition", c => c.GotoHomePosition(profileToken));
 		}
 
 		/// <summary>The number of preset slots; presets are the camera's presets named 1 to PresetCount.</summary>
@@ -209,17 +218,17 @@ namespace dorraNo.ONVIF.PTZ
 		public bool PresetGoto(int Preset)
 		{
 			PTZPreset preset = null;
-			return Call("GetPresets", () => preset = FindPreset(Preset)) && preset != null
-				&& Call("GotoPreset", () => ptz.GotoPreset(profileToken, preset.token));
+			return Call("GetPresets", c => preset = FindPreset(c, Preset)) && preset != null
+				&& Call("GotoPreset", c => c.GotoPreset(profileToken, preset.token));
 		}
 
 		/// <summary>Saves the position as the preset named by the number, replacing one of that name.</summary>
 		public bool PresetSave(int Preset)
 		{
-			return Call("SetPreset", () => ptz.SetPreset(profileToken, Preset.ToString(), FindPreset(Preset)?.token));
+			return Call("SetPreset", c => c.SetPreset(profileToken, Preset.ToString(), FindPreset(c, Preset)?.token));
 		}
 
-		PTZPreset FindPreset(int number)
+		PTZPreset FindPreset(PTZClient ptz, int number)
 		{
 			string name = number.ToString();
 			return (ptz.GetPresets(profileToken) ?? new PTZPreset[0]).FirstOrDefault(p => p.Name == name);
@@ -252,21 +261,10 @@ namespace dorraNo.ONVIF.PTZ
 
 		void Close()
 		{
-			if (ptz != null)
-				ptz.Abort();
-			ptz = null;
+			camera = null;
 			node = null;
 			profileToken = null;
 			capabilities = 0;
-		}
-
-		// TEMP until the issue-8 login and device service land
-		void OpenServices(string address, string user, string password, string profile)
-		{
-			var binding = new System.ServiceModel.Channels.CustomBinding(new System.ServiceModel.Channels.TextMessageEncodingBindingElement(System.ServiceModel.Channels.MessageVersion.Soap12, System.Text.Encoding.UTF8), new System.ServiceModel.Channels.HttpTransportBindingElement());
-			ptz = new PTZClient(binding, new System.ServiceModel.EndpointAddress(address));
-			node = ptz.GetNodes()[0];
-			profileToken = profile ?? "profile";
 		}
 
 		static PTZVector Vector(float? pan, float? tilt, float? zoom)
@@ -279,14 +277,13 @@ namespace dorraNo.ONVIF.PTZ
 		}
 
 		/// <summary>Runs one PTZ call; false (and a log entry) where it fails or nothing is connected.</summary>
-		bool Call(string operation, Action call)
+		bool Call(string operation, Action<PTZClient> call)
 		{
-			if (ptz == null)
+			if (camera == null)
 				return false;
 			try
 			{
-				call();
-				return true;
+				return camera.Ptz(c => { call(c); return true; });
 			}
 			catch (Exception ex)
 			{
