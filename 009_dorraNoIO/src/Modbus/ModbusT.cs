@@ -273,7 +273,7 @@ namespace dorraNo.IO.Modbus
 		public void SetCoilState(ushort address, bool state)
 		{
 			// Convert the bool to a Modbus on/off flag (0x0000 == off, 0xFF00 == on)
-			SendADU(ModbusFunction.SetCoil, address, (ushort)(state ? 0xFF00 : 0x0000));
+			SendADU(ModbusFunction.WriteSingleCoil, address, (ushort)(state ? 0xFF00 : 0x0000));
 		}
 
     #endregion
@@ -289,7 +289,7 @@ namespace dorraNo.IO.Modbus
     {
       // The quantity is cast to short so it is sent as the two-byte field the request needs. Byte
       // 0 of the reply is the byte count, so the value starts at offset 1.
-      byte[] reply = SendADU(ModbusFunction.ReadInputRegister, address, (short)1);
+      byte[] reply = SendADU(ModbusFunction.ReadInputRegisters, address, (short)1);
 
       return IPAddress.NetworkToHostOrder(BitConverter.ToInt16(reply, 1));
     }
@@ -365,7 +365,7 @@ namespace dorraNo.IO.Modbus
     {
       // The quantity is cast to short as in the input register read, and the value follows the
       // byte count at offset 1.
-      byte[] reply = SendADU(ModbusFunction.ReadHoldingRegister, address, (short)1);
+      byte[] reply = SendADU(ModbusFunction.ReadHoldingRegisters, address, (short)1);
 
       return IPAddress.NetworkToHostOrder(BitConverter.ToInt16(reply, 1));
     }

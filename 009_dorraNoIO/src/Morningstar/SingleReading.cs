@@ -38,7 +38,7 @@ namespace dorraNo.IO.Morningstar
 			get { return name; }
 		}
 		
-		dorraNo.DeviceType IDevice.Type
+		dorraNo.IO.DeviceType IDevice.Type
 		{
 			get { return DeviceType.Generic; }
 		}
@@ -76,7 +76,7 @@ namespace dorraNo.IO.Morningstar
 		
 		ValueType IDevice.ValueType
 		{
-			get { return dorraNo.ValueType.Float; }
+			get { return dorraNo.IO.ValueType.Float; }
 		}
 
 		IDeviceValues IDevice.Values

@@ -42,7 +42,7 @@ namespace dorraNo.IO.Morningstar
 			get { return name; }
 		}
 		
-		dorraNo.DeviceType IDevice.Type
+		dorraNo.IO.DeviceType IDevice.Type
 		{
 			get { return DeviceType.Generic; }
 		}
@@ -81,7 +81,7 @@ namespace dorraNo.IO.Morningstar
 		
 		ValueType IDevice.ValueType
 		{
-			get { return dorraNo.ValueType.String; }
+			get { return dorraNo.IO.ValueType.String; }
 		}
 
 		IDeviceValues IDevice.Values
