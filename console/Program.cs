@@ -19,6 +19,7 @@ namespace dorraNo.Console
 			{
 				switch (args[0])
 				{
+					case "iodevice": return IODeviceCommand.Run(rest);
 					default:
 						return Usage();
 				}

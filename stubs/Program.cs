@@ -14,6 +14,11 @@ namespace stubs
 			string[] rest = args.Skip(1).ToArray();
 			switch (args.Length > 0 ? args[0] : "")
 			{
+				case "wifilink":
+					return RunForever(new WifiLinkHub(), "WiFiLink hub on 127.0.0.1:9760 (rooms 1-8)");
+				case "chargecontroller":
+					int port = rest.Length > 0 ? int.Parse(rest[0]) : 502;
+					return RunForever(new ChargeControllerPeer(port), "Modbus TCP charge controller on 127.0.0.1:" + port);
 				default:
 					Console.WriteLine("usage: stubs.exe <peer> [arguments]   (README.md lists the peers)");
 					return 2;
