@@ -20,6 +20,11 @@ namespace stubs
 				case "tplink-plug":
 					TPLinkPlugPeer plug = new TPLinkPlugPeer(rest.ElementAtOrDefault(0) ?? "Plug", rest.ElementAtOrDefault(1) ?? "HS100");
 					return RunForever(plug, "TP-Link plug " + plug.Name + " (" + plug.Model + ") answers on UDP 127.0.0.1:" + TPLinkPlugPeer.Port);
+				case "wifilink":
+					return RunForever(new WifiLinkHub(), "WiFiLink hub on 127.0.0.1:9760 (rooms 1-8)");
+				case "chargecontroller":
+					int port = rest.Length > 0 ? int.Parse(rest[0]) : 502;
+					return RunForever(new ChargeControllerPeer(port), "Modbus TCP charge controller on 127.0.0.1:" + port);
 				default:
 					Console.WriteLine("usage: stubs.exe <peer> [arguments]   (README.md lists the peers)");
 					return 2;
