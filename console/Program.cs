@@ -19,6 +19,7 @@ namespace dorraNo.Console
 			{
 				switch (args[0])
 				{
+					case "iosystem": return IOSystemCommand.Run(rest);
 					default:
 						return Usage();
 				}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using dorraNo.Utils;
@@ -247,8 +248,9 @@ namespace dorraNo.Console.IOEngine.Wrappers.IOSystem {
 			// Send correct status update.
 			base.SetStatus(ConnectionStatus.Connecting);
 
-			// Create IOSystem object.
-			Type systemType = Type.GetTypeFromProgID(systemProgId, true);
+			// Create IOSystem object. The ProgID is the driver class's full name: find it among the
+			// loaded assemblies.
+			Type systemType = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(systemProgId)).FirstOrDefault(t => t != null) ?? throw new TypeLoadException("No driver class " + systemProgId + " is loaded.");
 			system = (dorraNo.IO.ISystem)Activator.CreateInstance(systemType);
 
 			// Get connection string and create.
