@@ -69,7 +69,7 @@ namespace dorraNo.IO.Net2
         /// Gets the system's capabilities
         /// </summary>
         /// <returns>The system's capabilities</returns>
-        SystemCapabilities ISystem.Capabilities { get { return SystemCapabilities.Controllers | SystemCapabilities.Devices | SystemCapabilities.Events | SystemCapabilities.ControllerDevices | SystemCapabilities.RealTimeEvents; } }
+        SystemCapabilities ISystem.Capabilities { get { return SystemCapabilities.Controllers | SystemCapabilities.Devices | SystemCapabilities.Events | SystemCapabilities.ControllerDevices | SystemCapabilities.RealTimeEvents | SystemCapabilities.Connect | SystemCapabilities.Login | SystemCapabilities.Writable; } }
 
         /// <summary>
         /// Initialises the class
