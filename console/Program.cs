@@ -24,6 +24,7 @@ namespace dorraNo.Console
 					case "tplink-discover": return TPLinkDiscoverCommand.Run(rest);
 					case "onvif-discover": return OnvifDiscoverCommand.Run(rest);
 					case "iodevice": return IODeviceCommand.Run(rest);
+					case "iosystem": return IOSystemCommand.Run(rest);
 					default:
 						return Usage();
 				}
