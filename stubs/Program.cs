@@ -14,6 +14,9 @@ namespace stubs
 			string[] rest = args.Skip(1).ToArray();
 			switch (args.Length > 0 ? args[0] : "")
 			{
+				case "remoteconsole":
+					RemoteConsolePeer console = new RemoteConsolePeer(rest.Length > 0 ? int.Parse(rest[0]) : 8080, rest.Length > 1 ? rest[1] : null);
+					return RunForever(console, "Remote console stand-in at " + console.Url + " (id " + console.Data.DocumentElement.GetAttribute("sourceid") + ")");
 				default:
 					Console.WriteLine("usage: stubs.exe <peer> [arguments]   (README.md lists the peers)");
 					return 2;
