@@ -17,6 +17,11 @@ namespace stubs
 				case "remoteconsole":
 					RemoteConsolePeer console = new RemoteConsolePeer(rest.Length > 0 ? int.Parse(rest[0]) : 8080, rest.Length > 1 ? rest[1] : null);
 					return RunForever(console, "Remote console stand-in at " + console.Url + " (id " + console.Data.DocumentElement.GetAttribute("sourceid") + ")");
+				case "wifilink":
+					return RunForever(new WifiLinkHub(), "WiFiLink hub on 127.0.0.1:9760 (rooms 1-8)");
+				case "chargecontroller":
+					int port = rest.Length > 0 ? int.Parse(rest[0]) : 502;
+					return RunForever(new ChargeControllerPeer(port), "Modbus TCP charge controller on 127.0.0.1:" + port);
 				default:
 					Console.WriteLine("usage: stubs.exe <peer> [arguments]   (README.md lists the peers)");
 					return 2;
