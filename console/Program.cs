@@ -20,6 +20,7 @@ namespace dorraNo.Console
 				switch (args[0])
 				{
 					case "iodevice": return IODeviceCommand.Run(rest);
+					case "idomain": return IDomainCommand.Run(rest);
 					default:
 						return Usage();
 				}
