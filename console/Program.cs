@@ -21,6 +21,10 @@ namespace dorraNo.Console
 				{
 					case "iodevice": return IODeviceCommand.Run(rest);
 					case "idomain": return IDomainCommand.Run(rest);
+					case "archive": return ArchiveCommand.Run(rest);
+					case "log": return LogCommand.Run(rest);
+					case "tplink-discover": return TPLinkDiscoverCommand.Run(rest);
+					case "onvif-discover": return OnvifDiscoverCommand.Run(rest);
 					default:
 						return Usage();
 				}
