@@ -19,12 +19,15 @@ namespace dorraNo.Console
 			{
 				switch (args[0])
 				{
+					case "iodevice": return IODeviceCommand.Run(rest);
+					case "idomain": return IDomainCommand.Run(rest);
 					case "archive": return ArchiveCommand.Run(rest);
 					case "log": return LogCommand.Run(rest);
 					case "tplink-discover": return TPLinkDiscoverCommand.Run(rest);
 					case "onvif-discover": return OnvifDiscoverCommand.Run(rest);
 					case "onvif": return OnvifCommand.Run(rest);
 					case "ptz": return PtzCommand.Run(rest);
+					case "iosystem": return IOSystemCommand.Run(rest);
 					default:
 						return Usage();
 				}

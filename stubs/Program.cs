@@ -14,6 +14,14 @@ namespace stubs
 			string[] rest = args.Skip(1).ToArray();
 			switch (args.Length > 0 ? args[0] : "")
 			{
+				case "remoteconsole":
+					RemoteConsolePeer console = new RemoteConsolePeer(rest.Length > 0 ? int.Parse(rest[0]) : 8090, rest.Length > 1 ? rest[1] : null);
+					return RunForever(console, "Remote console stand-in at " + console.Url + " (id " + console.Data.DocumentElement.GetAttribute("sourceid") + ")");
+				case "wifilink":
+					return RunForever(new WifiLinkHub(), "WiFiLink hub on 127.0.0.1:9760 (rooms 1-8)");
+				case "chargecontroller":
+					int port = rest.Length > 0 ? int.Parse(rest[0]) : 502;
+					return RunForever(new ChargeControllerPeer(port), "Modbus TCP charge controller on 127.0.0.1:" + port);
 				case "onvif-camera":
 					OnvifCameraPeer camera = new OnvifCameraPeer(rest.ElementAtOrDefault(0) ?? "Camera", rest.ElementAtOrDefault(1) ?? "X100", int.Parse(rest.ElementAtOrDefault(2) ?? "8080"));
 					return RunForever(camera, "ONVIF camera " + camera.Uuid + " answers Probes on 127.0.0.1:" + OnvifCameraPeer.DiscoveryPort + ", device service " + camera.DeviceServiceUrl);
