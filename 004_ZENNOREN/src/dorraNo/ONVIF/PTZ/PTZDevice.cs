@@ -9,8 +9,8 @@ namespace dorraNo.ONVIF.PTZ
 {
 	/// <summary>
 	/// The console's PTZ driver for ONVIF cameras: steers the PTZ node of one media profile through
-	/// the camera's PTZ service, logged in as a DeviceInfo. Positions and amounts are in the camera's generic (normalised)
-	/// spaces: pan and tilt -1 to 1, zoom 0 to 1.
+	/// the camera's PTZ service, logged in as a DeviceInfo. Positions and amounts are in the
+	/// camera's generic (normalised) spaces: pan and tilt -1 to 1, zoom 0 to 1.
 	/// </summary>
 	[Guid("9D577A00-B754-4063-909F-940FF0528A03")]
 	[ComVisible(true)]
@@ -25,7 +25,7 @@ namespace dorraNo.ONVIF.PTZ
 		/// <summary>
 		/// Options: the camera's device service address, the user name, the password and,
 		/// optionally, the token of the profile to steer (else the first profile with a PTZ
-		/// configuration). Returns whether the camera answered.
+		/// configuration). Returns whether the camera answered, took the login and has that profile.
 		/// </summary>
 		public bool Connect(ref Array Options)
 		{
@@ -64,7 +64,7 @@ namespace dorraNo.ONVIF.PTZ
 			get { return capabilities; }
 		}
 
-		internal static Capabilities CapabilitiesOf(PTZNode node)
+		static Capabilities CapabilitiesOf(PTZNode node)
 		{
 			PTZSpaces spaces = node.SupportedPTZSpaces ?? new PTZSpaces();
 			Capabilities result = 0;
