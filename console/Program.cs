@@ -19,6 +19,8 @@ namespace dorraNo.Console
 			{
 				switch (args[0])
 				{
+					case "alert": return AlertCommand.Run(rest);
+					case "tweet-auth": return TweetAuthCommand.Run(rest);
 					default:
 						return Usage();
 				}

@@ -14,10 +14,26 @@ namespace stubs
 			string[] rest = args.Skip(1).ToArray();
 			switch (args.Length > 0 ? args[0] : "")
 			{
+				case "smtp":
+					return RunForever(new SmtpPeer(Port(rest, 2525)), "SMTP server on 127.0.0.1:" + Port(rest, 2525));
+				case "ftp":
+					return RunForever(new FtpPeer(Port(rest, 2121), rest[1], rest[2], rest[3]), "FTP server on 127.0.0.1:" + Port(rest, 2121) + " serving " + rest[1]);
+				case "sms-gateway":
+					return RunForever(new SmsGatewayPeer(Port(rest, 8025)), "SMS gateway proxy on 127.0.0.1:" + Port(rest, 8025));
+				case "history":
+					foreach (string file in HistoryRecorder.Record(rest[0], DateTime.Now, rest.Length > 1 ? int.Parse(rest[1]) : 10))
+						Console.WriteLine(file);
+					return 0;
 				default:
 					Console.WriteLine("usage: stubs.exe <peer> [arguments]   (README.md lists the peers)");
 					return 2;
 			}
+		}
+
+		/// <summary>The port given as the first argument, or the default.</summary>
+		static int Port(string[] args, int defaultPort)
+		{
+			return args.Length > 0 ? int.Parse(args[0]) : defaultPort;
 		}
 
 		/// <summary>Keeps a started peer running until the process is stopped (Ctrl+C or kill).</summary>

@@ -40,7 +40,7 @@ namespace dorraNo.Console.Alert
         /// </summary>
         private DateTime time = DateTime.MinValue;
         private IAlertSource sourceInfo = null;
-        AlertQueueStatus status = AlertQueueStatus.Ready;
+        AlertQueueStatus status = AlertQueueStatus.Pending;
         /// <summary>
         /// MinValue means the alert may be retried at once.
         /// </summary>
@@ -89,7 +89,7 @@ namespace dorraNo.Console.Alert
         internal abstract void SendAlert();
 
         /// <summary>
-        /// Resets the queue status to Ready, then writes the history copy only when SaveOnSend is
+        /// Sets the queue status to Ready, then writes the history copy only when SaveOnSend is
         /// set; delivery itself is done by SendAlert.
         /// </summary>
         public void Send()
@@ -98,11 +98,19 @@ namespace dorraNo.Console.Alert
 
             if (SaveOnSend)
             {
-                // The history folder is a fixed absolute path, so the backing file always lands
-                // there regardless of the working directory.
-                string backingFile = Path.Combine("C:\\ProgramData\\i-Catcher Console\\History", this.BackingFileName);
+                // The history folder is a fixed folder, so the backing file always lands there
+                // regardless of the working directory.
+                string backingFile = Path.Combine(HistoryFolder, this.BackingFileName);
                 SaveBackingFile(backingFile);
             }
+        }
+
+        /// <summary>
+        /// The History folder, under the common application data folder.
+        /// </summary>
+        internal static string HistoryFolder
+        {
+            get { return Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\i-Catcher Console\\History"; }
         }
 
         public abstract string Description { get; }

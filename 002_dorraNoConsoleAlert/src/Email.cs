@@ -8,7 +8,7 @@ using System.Xml;
 using System.Reflection;
 using dorraNo.Console.Alert.Alerts;
 
-namespace dorraNo.Console.Alert
+namespace dorraNo.Console.Alert.Alerts
 {
     [Guid("F96B45C4-1B01-4e10-84FF-9A02BC76B0C4")]
     [ComVisible(true)]

@@ -5,7 +5,6 @@ using System.Net.Mail;
 using System.Net.Security;
 using System.Web;
 
-using PlaybackLib;
 using dorraNo.Console.Alert;
 using dorraNo.Utils;
 
@@ -63,8 +62,10 @@ namespace dorraNo.Console.Alert.Alerts
   public enum EmailMethod : int
   {
     /// <summary>
-    /// Starts at 1; SMTP is the only method.
+    /// Not configured; SMTP is the only method.
     /// </summary>
+    None = 0,
+
     SMTP = 1
   }
 

@@ -40,8 +40,10 @@ namespace dorraNo.Console.Alert.Alerts
   public enum SmsMethod
   {
     /// <summary>
-    /// Values start at 1, so a zeroed field matches no method.
+    /// Not configured: a zeroed field matches no method.
     /// </summary>
+    None = 0,
+
     Classic = 1,
 
     Clickatell,

@@ -4,13 +4,12 @@ namespace dorraNo.Console.Alert.Alerts
     using System.Collections.Generic;
     using System.IO;
     using System.Net;
-    using System.Net.FtpClient;
+    using FluentFTP;
     using System.Runtime.InteropServices;
     using System.Text;
     using System.Text.RegularExpressions;
     using System.Web;
     using System.Xml;
-    using PlaybackLib;
 
     [Guid("21B8A763-6D08-4956-BD3E-5414E3CCB8B8"), ComDefaultInterface(typeof(IPage)), ComVisible(true)]
     public class Page : Alert, IPage
@@ -23,8 +22,7 @@ namespace dorraNo.Console.Alert.Alerts
         private string ftpPassword = string.Empty;
         private string ftpPath = string.Empty;
         /// <summary>
-        /// 21 is the standard FTP control port; the FTP constructor does not set this field, so it
-        /// stays 21 unless FtpPort is set.
+        /// 21 is the standard FTP control port; the FTP constructor sets the port it is given.
         /// </summary>
         private int ftpPort = 0x15;
         private string ftpUserName = string.Empty;
@@ -67,7 +65,6 @@ namespace dorraNo.Console.Alert.Alerts
             {
                 throw new ArgumentException("The FTP server address must be specified.", "server");
             }
-            // A zero port is rejected here, but the value is not stored.
             if (port == 0)
             {
                 throw new ArgumentException("The FTP server port must be specified.", "port");
@@ -84,6 +81,7 @@ namespace dorraNo.Console.Alert.Alerts
             this.SourceInfo = source;
             this.locationType = PageLocationType.Ftp;
             this.ftpAddress = address;
+            this.ftpPort = (int) port;
             this.ftpUserName = userName;
             this.ftpPassword = password;
             this.ftpPath = path;
@@ -487,6 +485,8 @@ namespace dorraNo.Console.Alert.Alerts
                                     // falls back to scanning file names.
                                     document = null;
                                 }
+                                // FtpDataStream.Close also reads the server's reply to the transfer.
+                                ((FtpDataStream) stream).Close();
                             }
                         }
                         break;
@@ -677,7 +677,11 @@ namespace dorraNo.Console.Alert.Alerts
                 }
                 if (stream2 != null)
                 {
-                    stream2.Close();
+                    // FtpDataStream.Close also reads the server's reply to the transfer.
+                    if (stream2 is FtpDataStream)
+                        ((FtpDataStream) stream2).Close();
+                    else
+                        stream2.Close();
                     stream2.Dispose();
                 }
             }
@@ -721,7 +725,11 @@ namespace dorraNo.Console.Alert.Alerts
                 }
                 if (stream2 != null)
                 {
-                    stream2.Close();
+                    // FtpDataStream.Close also reads the server's reply to the transfer.
+                    if (stream2 is FtpDataStream)
+                        ((FtpDataStream) stream2).Close();
+                    else
+                        stream2.Close();
                     stream2.Dispose();
                 }
             }
@@ -811,6 +819,7 @@ namespace dorraNo.Console.Alert.Alerts
                     using (Stream stream = client.OpenWrite(feedName + ".dat", FtpDataType.Binary))
                     {
                         document.Save(stream);
+                        ((FtpDataStream) stream).Close();
                     }
                     break;
             }
