@@ -21,6 +21,13 @@ namespace dorraNo.Console
 				{
 					case "alert": return AlertCommand.Run(rest);
 					case "tweet-auth": return TweetAuthCommand.Run(rest);
+					case "iodevice": return IODeviceCommand.Run(rest);
+					case "idomain": return IDomainCommand.Run(rest);
+					case "archive": return ArchiveCommand.Run(rest);
+					case "log": return LogCommand.Run(rest);
+					case "tplink-discover": return TPLinkDiscoverCommand.Run(rest);
+					case "onvif-discover": return OnvifDiscoverCommand.Run(rest);
+					case "iosystem": return IOSystemCommand.Run(rest);
 					default:
 						return Usage();
 				}
