@@ -1,7 +1,8 @@
-// Stands in for an ONVIF camera (a NetworkVideoTransmitter) on 127.0.0.1. So far it is its
+// Stands in for an ONVIF camera (a NetworkVideoTransmitter) on 127.0.0.1. This file is its
 // WS-Discovery responder: a Probe on UDP 127.0.0.1:3702 gets a ProbeMatch with the camera's uuid,
-// name/hardware/location scopes and device service XAddr. Its SOAP services go in other files of
-// this partial class, started and stopped through StartServices/StopServices.
+// name/hardware/location scopes and device service XAddr. Its SOAP services are in the other files
+// of this partial class (OnvifCameraServices.cs, OnvifCameraPtz.cs), started and stopped through
+// StartServices/StopServices.
 using System;
 using System.IO;
 using System.Linq;
