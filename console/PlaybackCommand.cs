@@ -40,7 +40,7 @@ namespace dorraNo.Console
 				handler.Start();
 				pipe.WaitForConnection();
 				send(pipe, new CommandPacket(SessionCommand.LoadPlayback, PlaybackAction.None, 0, "",
-					Encoding.ASCII.GetBytes("classic\r\n" + args[0] + "\r\n" + date.ToString("yyyy-MM-dd") + "\r\n00:00:00")));
+					Encoding.ASCII.GetBytes("auto\r\n" + args[0] + "\r\n" + date.ToString("yyyy-MM-dd") + "\r\n00:00:00")));
 
 				TcpListener listener = new TcpListener(IPAddress.Loopback, port);
 				listener.Start();

@@ -61,7 +61,7 @@ namespace dorraNo.Tests
 
 		void Load()
 		{
-			Send(SessionCommand.LoadPlayback, data: Encoding.ASCII.GetBytes("classic\r\n" + feed + "\r\n2024-01-02\r\n00:00:00"));
+			Send(SessionCommand.LoadPlayback, data: Encoding.ASCII.GetBytes("auto\r\n" + feed + "\r\n2024-01-02\r\n00:00:00"));
 		}
 
 		/// <summary>A viewer connects; its accepted socket goes to the session with the command.</summary>
