@@ -41,5 +41,15 @@ namespace stubs
 		{
 			listener.Stop();
 		}
+
+		/// <summary>A port on 127.0.0.1 that nothing listens on now.</summary>
+		internal static int FreePort()
+		{
+			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			int port = ((IPEndPoint)free.LocalEndpoint).Port;
+			free.Stop();
+			return port;
+		}
 	}
 }

@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -61,12 +60,7 @@ namespace stubs
 		public OnvifCameraServices(int port = 0, string user = "admin", string password = "admin")
 		{
 			if (port == 0)
-			{
-				TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-				free.Start();
-				port = ((IPEndPoint)free.LocalEndpoint).Port;
-				free.Stop();
-			}
+				port = LoopbackServer.FreePort();
 			Port = port;
 			User = user;
 			Password = password;

@@ -5,7 +5,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Xml;
@@ -24,12 +23,7 @@ namespace stubs
 		{
 			Data.Load(dataFile ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RemoteConsolePeer.xml"));
 			if (port == 0)
-			{
-				TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-				free.Start();
-				port = ((IPEndPoint)free.LocalEndpoint).Port;
-				free.Stop();
-			}
+				port = LoopbackServer.FreePort();
 			Port = port;
 			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
 			listener.Start();

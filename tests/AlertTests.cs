@@ -4,7 +4,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
 using dorraNo.Console.Alert;
@@ -36,15 +35,6 @@ namespace dorraNo.Tests
 			Directory.Delete(folder, true);
 		}
 
-		static int FreePort()
-		{
-			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			return port;
-		}
-
 		/// <summary>Records stills of feed cam1 one a second up to the given time; returns the feed's history folder.</summary>
 		string History(DateTime until, int count)
 		{
@@ -72,7 +62,7 @@ namespace dorraNo.Tests
 		[Fact]
 		public void EmailWaitsForSendThenDeliversWithTheStillsAttached()
 		{
-			int port = FreePort();
+			int port = stubs.LoopbackServer.FreePort();
 			using (SmtpPeer smtp = new SmtpPeer(port))
 			{
 				ConfigureEmail(port);
@@ -126,7 +116,7 @@ namespace dorraNo.Tests
 		[Fact]
 		public void FtpPageUploadsToTheServerOnThePortGiven()
 		{
-			int port = FreePort();
+			int port = stubs.LoopbackServer.FreePort();
 			string root = Path.Combine(folder, "ftp");
 			Directory.CreateDirectory(Path.Combine(root, "www"));
 			using (new FtpPeer(port, root, "alert", "secret"))
@@ -161,7 +151,7 @@ namespace dorraNo.Tests
 		[InlineData(SmsMethod.dorraNoHermes, "http://webapps.hermes.example/Hermes/SendSMS to=+447700900001 text=Motion on cam1")]
 		public void GatewaySmsReachesTheGateway(SmsMethod method, string firstMessage)
 		{
-			int port = FreePort();
+			int port = stubs.LoopbackServer.FreePort();
 			IWebProxy proxy = WebRequest.DefaultWebProxy;
 			WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", port);
 			try
@@ -201,7 +191,7 @@ namespace dorraNo.Tests
 		[InlineData(false, AlertQueueStatus.Failed, 0)]
 		public void AFailedSendIsRetriedLaterUnlessTheAlertIsNotConfigured(bool configured, AlertQueueStatus status, int queued)
 		{
-			ConfigureEmail(FreePort());
+			ConfigureEmail(stubs.LoopbackServer.FreePort());
 			if (!configured)
 				Email.Config.EmailMethod = EmailMethod.None;
 			string[] to = { "alice@example.com" };
