@@ -18,11 +18,14 @@ namespace dorraNo.Tests
 			peer.Dispose();
 		}
 
-		RemoteConsole Add(string auth = "admin:secret")
+		RemoteConsole Add(string auth = "admin:secret", bool monitor = true)
 		{
 			RemoteConsole console = ((_RemoteConsoles)domain.Consoles).Add("remote", "127.0.0.1:" + peer.Port);
 			console.AuthenticationDetails = auth;
-			console.Monitor = true;
+			// The console pings once by itself when it is made; a Ping that catches that one
+			// starting returns at once, so let it end first.
+			console.Ping();
+			console.Monitor = monitor;
 			return console;
 		}
 
@@ -61,10 +64,13 @@ namespace dorraNo.Tests
 			peer.Data.DocumentElement.SetAttribute("state", state);
 			peer.Data.DocumentElement.SetAttribute("alerts", alerts);
 			((_iDomain)domain).ConsoleID = "LOCAL";
-			RemoteConsole console = Add();
+			// Monitoring starts once the handlers are in, so they see the events of the ping the
+			// console starts by itself too.
+			RemoteConsole console = Add(monitor: false);
 			ConsoleState raised = ConsoleState.Unknown;
 			console.StateChanged += (sender, e) => raised = e.NewState;
 			console.IDChanged += (sender, e) => e.UpdateiDomain = e.NewID == "WAREHOUSE";
+			console.Monitor = true;
 
 			console.Ping();
 
