@@ -100,14 +100,18 @@ namespace dorraNo.Console.Playback.Server
 		/// </summary>
 		public void SendSocketReply(int socketID, string headers, byte[] data)
 		{
-			this.send(socketID, "HTTP/1.0 200 OK\r\n" + headers + "Connection: close\r\n\r\n", data);
-			this.closeSocket(socketID);
+			this.reply(socketID, "200 OK", headers, data);
 		}
 
 		public void SendSocketError(int socketID)
 		{
 			byte[] message = new ASCIIEncoding().GetBytes("No playback is loaded");
-			this.send(socketID, "HTTP/1.0 503 Service Unavailable\r\nContent-Type: text/plain\r\nContent-Length: " + message.Length + "\r\nConnection: close\r\n\r\n", message);
+			this.reply(socketID, "503 Service Unavailable", "Content-Type: text/plain\r\nContent-Length: " + message.Length + "\r\n", message);
+		}
+
+		private void reply(int socketID, string status, string headers, byte[] data)
+		{
+			this.send(socketID, "HTTP/1.0 " + status + "\r\n" + headers + "Connection: close\r\n\r\n", data);
 			this.closeSocket(socketID);
 		}
 

@@ -8,13 +8,8 @@ namespace dorraNo.Console.Playback
 	/// </summary>
 	public class ImgSource : Playback
 	{
-		protected string type;
-		protected string path;
-
 		public ImgSource(string type, string path)
 		{
-			this.type = type;
-			this.path = path;
 			throw new NotSupportedException(String.Format("No image source plug-in serves the playback type '{0}'.", type));
 		} // ImgSource
 	} // ImgSource
