@@ -83,9 +83,12 @@ namespace dorraNo.ONVIF
         {
             Token = node.token;
             Name = node.Name;
+            Node = node;
         }
 
         public string Name { get; private set; }
         public string Token { get; private set; }
+        /// <summary>The node as the PTZ service described it: its spaces, presets and home.</summary>
+        internal ONVIFPTZ.PTZNode Node { get; private set; }
     }
 }

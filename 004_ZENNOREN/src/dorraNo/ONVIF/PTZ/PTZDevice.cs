@@ -40,7 +40,7 @@ namespace dorraNo.ONVIF.PTZ
 				StreamProfile profile = device.Profiles.Cast<StreamProfile>().FirstOrDefault(p => p.PtzNodeToken != null && (token == null || p.Token == token));
 				if (profile == null)
 					throw new Exception("No profile " + token + " with a PTZ configuration");
-				node = device.Ptz(c => c.GetNodes()).First(n => n.token == profile.PtzNodeToken);
+				node = device.PtzNode(profile.PtzNodeToken).Node;
 				profileToken = profile.Token;
 				capabilities = CapabilitiesOf(node);
 				camera = device;
